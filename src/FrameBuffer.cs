@@ -12,7 +12,7 @@ namespace OpenTK_tutorial
     internal class FrameBuffer
     {
         public int ID, width, height, colorBuffer, depthBuffer;
-        FramebufferStatus framebufferstatus;
+        All framebufferstatus;
 
         public FrameBuffer(int width, int height)
         {

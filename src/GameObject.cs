@@ -1,6 +1,6 @@
 using System;
 using OpenTK.Graphics.OpenGL4;
-using OpenTK.Mathematics;
+using OpenTK;
 
 namespace OpenTK_tutorial
 {
