@@ -18,7 +18,7 @@ namespace OpenTK_tutorial
     {
         private float[] vertices;
         private Bitmap image;
-        private int VertexArrayObject, VertexBufferObject, texture;
+        private int VertexArrayObject, texture;
 
         public MeshX(string meshPath, string texturePath)
         {
@@ -71,7 +71,7 @@ namespace OpenTK_tutorial
         public void Init()
         {
             VertexArrayObject = GL.GenVertexArray();
-            VertexBufferObject = GL.GenBuffer();
+            int VertexBufferObject = GL.GenBuffer();
 
             GL.BindVertexArray(VertexArrayObject);
             GL.BindBuffer(BufferTarget.ArrayBuffer, VertexBufferObject);
