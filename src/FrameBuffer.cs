@@ -74,8 +74,9 @@ namespace OpenTK_tutorial
 
             //read color data
             byte[] colorPixels = new byte[(width) * height * 3];
-            // Three bytes per pixel in BGR order, rows bottom-up as OpenGL returns them. Example:
-            // 640x480 gives 921600 bytes.
+            // Three bytes per pixel in BGR order, rows bottom-up as OpenGL returns them and packed
+            // with no padding, so any width fits. Example: 640x480 gives 921600 bytes.
+            GL.PixelStore(PixelStoreParameter.PackAlignment, 1);
             GL.ReadPixels<byte>(0, 0, width, height, PixelFormat.Bgr, PixelType.UnsignedByte, colorPixels);
             GL.Finish();
 

@@ -253,7 +253,7 @@ namespace OpenTK_tutorial
         /// </summary>
         public void SaveToFilie(string path)
         {
-            Bitmap bitmap = new Bitmap(width, height);
+            using Bitmap bitmap = new Bitmap(width, height);
             for (int i = 0; i < width; i++)
             {
                 for (int j = 0; j < height; j++)
@@ -267,7 +267,7 @@ namespace OpenTK_tutorial
             bitmap.RotateFlip(System.Drawing.RotateFlipType.Rotate180FlipX);
             bitmap.Save(path + ".png", ImageFormat.Png);
 
-            Bitmap depthBitmap = new Bitmap(width, height);
+            using Bitmap depthBitmap = new Bitmap(width, height);
             for (int i = 0; i < width; i++)
             {
                 for (int j = 0; j < height; j++)

@@ -18,7 +18,7 @@ namespace OpenTK_tutorial
             mesh = new MeshX(meshPath, texturePath);
 
             model = Matrix4.CreateScale(scale, scale, scale);
-            model *= Matrix4.CreateRotationZ(90f);
+            model *= Matrix4.CreateRotationZ(MathHelper.DegreesToRadians(90f));
         }
 
         public override void Initialize()

@@ -1,6 +1,9 @@
 using System;
 using System.Drawing;
 using System.IO;
+using OpenTK;
+using OpenTK.Graphics;
+using OpenTK.Graphics.OpenGL4;
 using OpenTK_tutorial;
 using Xunit;
 
@@ -32,6 +35,21 @@ public class WindowTests
         AssertObjectAt(view1, depth1, 160, 240);
         Assert.Equal(background.ToArgb(), view1.GetPixel(480, 240).ToArgb());
         Assert.Equal(background.ToArgb(), view0.GetPixel(160, 240).ToArgb());
+    }
+
+    [Fact]
+    public void ScreenshotFrameReadsWidthsThatAreNotAMultipleOfFour()
+    {
+        using (GameWindow context = new GameWindow(64, 64, GraphicsMode.Default, "", GameWindowFlags.Default, DisplayDevice.Default, 4, 5, GraphicsContextFlags.ForwardCompatible))
+        {
+            FrameBuffer frameBuffer = new FrameBuffer(5, 2);
+            GL.BindFramebuffer(FramebufferTarget.Framebuffer, frameBuffer.ID);
+            GL.ClearColor(background.R / 255f, background.G / 255f, background.B / 255f, 1.0f);
+            GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
+
+            FrameProcessor frame = frameBuffer.ScreenshotFrame();
+            Assert.All(frame.colorMap, c => Assert.Equal(background.ToArgb(), c.ToArgb()));
+        }
     }
 
     // Some pixel within 10 of (x, y) is drawn, with a depth nearer than the far plane.
