@@ -158,7 +158,7 @@ namespace OpenTK_tutorial
                     newColorMap[i + j * width] = curColor;
                     newDepthMap[i + j * width] = depthMap[i + j * width];
 
-                    if (curColor == bgColor && !IsSilouhette(i, j, bgColor))
+                    if (curColor == bgColor && !IsSilhouette(i, j, bgColor))
                     {
                         float[] neighbors = new float[9];
                         neighbors[0] = depthMap[i - 1 + (j - 1) * width];
@@ -201,7 +201,7 @@ namespace OpenTK_tutorial
         /// True when every non-background neighbour lies within the one-cells of some mask. A pixel
         /// with no object neighbours matches every mask.
         /// </summary>
-        private bool IsSilouhette(int i, int j, Color bgColor)
+        private bool IsSilhouette(int i, int j, Color bgColor)
         {
             int[] pattern1 = { 1, 0, 0, 1, 0, 0, 1, 0, 0 };
             int[] pattern2 = { 0, 0, 0, 0, 0, 0, 1, 1, 1 };
@@ -251,7 +251,7 @@ namespace OpenTK_tutorial
         /// <summary>
         /// Writes path + ".png" and path + "_depth.png"; the extension is appended here.
         /// </summary>
-        public void SaveToFilie(string path)
+        public void SaveToFile(string path)
         {
             using Bitmap bitmap = new Bitmap(width, height);
             for (int i = 0; i < width; i++)

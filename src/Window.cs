@@ -82,7 +82,7 @@ namespace OpenTK_tutorial
             FrameProcessor frame = frameBuffer.ScreenshotFrame();
             frame.FilterOcclusion(bgColor, minD);
             frame.Filter(bgColor);
-            frame.SaveToFilie(outputPrefix + "_" + view);
+            frame.SaveToFile(outputPrefix + "_" + view);
 
             DrawScene();
             SwapBuffers();

@@ -52,10 +52,10 @@ public class FrameProcessorTests
     }
 
     [Fact]
-    public void SaveToFilieWritesRowZeroAtTheBottom()
+    public void SaveToFileWritesRowZeroAtTheBottom()
     {
         string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "frame");
-        new FrameProcessor(2, 2, new[] { 0.5f, 0, 1, 1 }, new[] { red, blue, bg, bg }).SaveToFilie(path);
+        new FrameProcessor(2, 2, new[] { 0.5f, 0, 1, 1 }, new[] { red, blue, bg, bg }).SaveToFile(path);
 
         Bitmap colour = new Bitmap(path + ".png"), depth = new Bitmap(path + "_depth.png");
         Assert.Equal(red.ToArgb(), colour.GetPixel(0, 1).ToArgb());
