@@ -124,10 +124,8 @@ namespace OpenTK_tutorial
             bool result7 = TestMask(pattern7, depth, minD);
             bool result8 = TestMask(pattern8, depth, minD);
 
-            bool result = result1 || result2 || result3 || result4 ||
+            return result1 || result2 || result3 || result4 ||
                             result5 || result6 || result7 || result8;
-
-            return result;
         }
 
         private bool TestMask(int[] mask, float[] arr, float minD)
@@ -232,10 +230,8 @@ namespace OpenTK_tutorial
             bool result7 = TestMask(pattern7, map);
             bool result8 = TestMask(pattern8, map);
 
-            bool result = result1 || result2 || result3 || result4 ||
+            return result1 || result2 || result3 || result4 ||
                             result5 || result6 || result7 || result8;
-
-            return result;
         }
 
         private bool TestMask(int[] mask, int[] arr)
